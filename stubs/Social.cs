@@ -1,0 +1,33 @@
+// Stand-in of Unity's Social API (not Unity's code): its calls go to the active platform.
+using System;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        public static ISocialPlatform Active { get; set; }
+
+        public static ILocalUser localUser => Active.localUser;
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            Active.ReportScore(score, board, callback);
+        }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+
+        void ReportScore(long score, string board, Action<bool> callback);
+    }
+
+    public interface ILocalUser
+    {
+        void Authenticate(Action<bool> callback);
+    }
+}
