@@ -266,6 +266,7 @@ namespace UnityEngine
                     }
                 }
             }
+            // Gathered again, so that what Update made (a popup) gets its time this frame too.
             foreach (var b in Behaviours())
             {
                 if (b.IsLive)
