@@ -256,7 +256,7 @@ public class PlayerMovement : MonoBehaviour
         // so its own motion does not fight the pull, and it is not re-enabled here.
         if (upcomingBonuses.Count > 0) 
         {
-            for (int i = 0; i < upcomingBonuses.Count; i++) 
+            for (int i = upcomingBonuses.Count - 1; i >= 0; i--) 
             {
                 if(upcomingBonuses[i].activeInHierarchy)
                 {

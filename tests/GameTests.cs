@@ -215,6 +215,16 @@ public class GameTests
         Run(100);
         Assert.False(bonuses[0].activeSelf);
         Assert.True(gameManager.currentScore > 0);
+
+        // A listed bonus that goes inactive does not hold up the one after it.
+        Send(bonuses[1], Pointer(7, 5), 0);
+        Send(bonuses[2], Pointer(7, 5), 0);
+        bonuses[1].transform.position = new Vector3(1.5f, 0);
+        bonuses[2].transform.position = new Vector3(-1.5f, 0);
+        Run(1);
+        bonuses[1].SetActive(false);
+        Run(1);
+        Assert.Equal(-1.4f, Position(bonuses[2]).x, 3);
     }
 
     [Fact]
