@@ -66,16 +66,16 @@ public class PlayerMovement : MonoBehaviour
 
         // Half the sprite size is inset so the whole sprite stays visible. A view from -5 to 5
         // with width 1 clamps x to -4.5..4.5.
-        var sizeBonusX = rend.bounds.size.x;
-        var sizeBonusY = rend.bounds.size.y;
+        var spriteSizeX = rend.bounds.size.x;
+        var spriteSizeY = rend.bounds.size.y;
 
-        var leftBottom = (Vector2) Camera.main.ViewportToWorldPoint(new Vector3(0, 0, 0));
+        var leftBottom = Camera.main.ViewportToWorldPoint(new Vector3(0, 0, 0));
         var rightTop = Camera.main.ViewportToWorldPoint(new Vector3(1, 1, 0));
 
-        minX = leftBottom.x + sizeBonusX / 2;
-        maxX = rightTop.x - sizeBonusX / 2;
-        minY = leftBottom.y + sizeBonusY / 2;
-        maxY = rightTop.y - sizeBonusY / 2;
+        minX = leftBottom.x + spriteSizeX / 2;
+        maxX = rightTop.x - spriteSizeX / 2;
+        minY = leftBottom.y + spriteSizeY / 2;
+        maxY = rightTop.y - spriteSizeY / 2;
 
         // Replaces the serialized value with this object's own AudioSource.
         gameOverSound = GetComponent<AudioSource>();
