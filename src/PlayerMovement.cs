@@ -157,11 +157,11 @@ public class PlayerMovement : MonoBehaviour
                 GameManager.currentScore += (int)ranBonus;
 
                 var show_pos = Camera.main.WorldToScreenPoint(transform.position);
-                var ScorePrefab = Instantiate(bonusTxt, show_pos, Quaternion.identity, mainUI.transform);
+                var scorePopup = Instantiate(bonusTxt, show_pos, Quaternion.identity, mainUI.transform);
 
-                ScorePrefab.GetComponent<BonusTxt>().score = (int)ranBonus;
+                scorePopup.GetComponent<BonusTxt>().score = (int)ranBonus;
 
-                ScorePrefab.gameObject.SetActive(true);
+                scorePopup.gameObject.SetActive(true);
                 // Deactivating stops the same bonus scoring again next frame and makes FixedUpdate
                 // drop it from upcomingBonuses.
                 hit.gameObject.SetActive(false);
