@@ -64,7 +64,7 @@ public class ItemManager : MonoBehaviour
         {
             for(int i = 0; i < swapPointsMain.Length; i++)
             {
-                int randomGenerator = Random.Range(0, 100);
+                int randomRoll = Random.Range(0, 100);
                 if(GameManager.isSpell == false) 
                 {
                     // Once canGiftBonus is false, every roll spawns an enemy.
@@ -72,11 +72,11 @@ public class ItemManager : MonoBehaviour
                     {
                         makeObj(enemies);
                     }
-                    else if (randomGenerator <= 85)
+                    else if (randomRoll <= 85)
                     {
                         makeObj(enemies);
                     }
-                    else if (randomGenerator > 15)
+                    else if (randomRoll > 15)
                     {
                         if (Random.Range(0, 100) <= 80)
                         {
@@ -114,11 +114,11 @@ public class ItemManager : MonoBehaviour
                 {
                     // While a spell is active, enemies and bonuses are split evenly and no gift
                     // appears.
-                    if (randomGenerator <= 50)
+                    if (randomRoll <= 50)
                     {
                         makeObj(enemies);
                     }
-                    else if (randomGenerator > 50)
+                    else if (randomRoll > 50)
                     {
                         makeObj(bonusItems);
                     }
