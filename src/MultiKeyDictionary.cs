@@ -11,9 +11,9 @@ public class MultiKeyDictionary<T1, T2, T3> : Dictionary<T1, Dictionary<T2, T3>>
             if (!ContainsKey(key))
                 Add(key, new Dictionary<T2, T3>());
              
-            Dictionary<T2, T3> jvalue;
-            TryGetValue(key, out jvalue);
-            return jvalue;
+            Dictionary<T2, T3> value;
+            TryGetValue(key, out value);
+            return value;
         }
     }
 
